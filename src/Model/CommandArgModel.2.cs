@@ -6,28 +6,11 @@ namespace FenneDex.Model
     /// Parses arguments of the form "-x&lt;value&gt;", with the value joined directly to the
     /// two-character switch, into connection, camera and playback settings.
     /// </summary>
-    public class CommandArgModel
+    public partial class CommandArgModel
     {
         public bool ShowHelp { get; set; }
 
-        public int CameraId { get; set; }
-
-        public string Host { get; set; }
-
-        public int Port { get; set; }
-
-        public string Username { get; set; }
-
-        public string Password { get; set; }
-
-        public bool ViewLive { get; set; }
-
-        public bool AutoStart { get; set; }
-
         public int Preset { get; set; }
-
-        public DateTime PlaybackTime { get; set; }
-        public DateTime PlaybackStopTime { get; set; }
 
         public CommandArgModel(string[] args)
         {

@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace FenneDex.Model
 {
-    public class CommandArgModel
+    public partial class CommandArgModel
     {
         public  string[] CommandArg { get; set; }
         public bool AutoStart { get; set; }

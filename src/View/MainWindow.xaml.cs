@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using OscarDotNet;
+using ApiDefs = OscarDotNet.ApiDefs;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Windows.Input;

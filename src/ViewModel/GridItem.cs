@@ -1,4 +1,5 @@
 using OscarDotNet;
+using ApiDefs = OscarDotNet.ApiDefs;
 
 namespace FenneDex.ViewModel
 {

@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Input;
+
+namespace FenneDex.Interfaces
+{
+    public interface IRelayCommand : ICommand, IDisposable
+    {
+    }
+}
