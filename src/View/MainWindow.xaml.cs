@@ -58,6 +58,13 @@ namespace FenneDex.View
             try
             {
                 ViewModel.Play(playbackTimePicker.Value);
+
+                // A stop time equal to or earlier than the start time is ignored, so
+                // playback is left to run on.
+                if (DateTime.Compare(commandArg.PlaybackTime, commandArg.PlaybackStopTime) < 0)
+                {
+                    viewModel.SetAutoStopPlayback(commandArg.PlaybackStopTime);
+                }
             }
             catch (Exception exception)
             {
@@ -152,13 +159,6 @@ namespace FenneDex.View
                         playbackTimePicker.Value = commandArg.PlaybackTime;
 
                         autoStartPlayback.Start();
-
-                        // A stop time equal to or earlier than the start time is ignored, so
-                        // playback is left to run on.
-                        if (DateTime.Compare(commandArg.PlaybackTime, commandArg.PlaybackStopTime) < 0)
-                        {
-                            viewModel.SetAutoStopPlayback(commandArg.PlaybackStopTime);
-                        }
                     }
                 }
                 catch (Exception ex)
