@@ -54,6 +54,12 @@ namespace FenneDex.Tests
             list.SetCameras(dvr.Cameras);
             Assert.Equal(new[] { "2: Yard", "6: Gate" }, list.Items.Select(item => item.DisplayName));
             Assert.Same(yard, list.Items[0]);
+
+            RewriteRecorders(file, Camera("b", 2, "Yard") + Camera("b", 2, "Yard"));
+            await dvr.Refresh();
+            list.SetCameras(dvr.Cameras);
+            list.SetCameras(dvr.Cameras);
+            Assert.Equal(new[] { "2: Yard", "2: Yard" }, list.Items.Select(item => item.DisplayName));
         }
 
         [Fact]

@@ -29,24 +29,20 @@ namespace FenneDex.ViewModel
         }
         /// <summary>
         /// Merges by Camera.Id. Existing items keep their identity and subscription, new cameras
-        /// are appended, and items absent from cameras are unsubscribed and removed. An Id listed
-        /// twice in cameras is matched once; its second copy is added as a new item.
+        /// are appended, and items absent from cameras are unsubscribed and removed. Each item is
+        /// matched once, so an Id listed twice in cameras is kept as two items.
         /// </summary>
         public void SetCameras(List<Camera> cameras)
         {
-            Dictionary<string, CameraItem> dictionary = new Dictionary<string, CameraItem>();
-            foreach (var ci in cameraItems)
-            {
-                dictionary.Add(ci.Camera.Id, ci);
-            }
+            List<CameraItem> remaining = new List<CameraItem>(cameraItems);
 
             foreach (var c in cameras)
             {
-                CameraItem item;
-                if (dictionary.TryGetValue(c.Id, out item))
+                CameraItem item = remaining.Find(ci => ci.Camera.Id == c.Id);
+                if (item != null)
                 {
                     item.Camera = c;  // Update priviously discovered camera
-                    dictionary.Remove(c.Id);  // Don't remove if it's still here
+                    remaining.Remove(item);  // Don't remove if it's still here
                 }
                 else
                 {
@@ -58,7 +54,7 @@ namespace FenneDex.ViewModel
             }
             // remaining cameras are no longer there
 
-            foreach (var ci in dictionary.Values)
+            foreach (var ci in remaining)
             {
                 ci.CameraStateChanged -= OnCameraStateChanged;
                 cameraItems.Remove(ci);
