@@ -83,6 +83,7 @@ namespace FenneDex.Tests
 
             changes = 0;
             display.ShowCameraLive(dvr, "b", 2);
+            display.StreamType = OscarStreamType.Sub;
             Assert.Equal(0, changes);
 
             display.RowCount = 1;

@@ -57,13 +57,12 @@ namespace FenneDex.ViewModel
             {
                 streamType = value;
 
-                // Only panes holding a camera are switched. A pane's stream is re-added even when
-                // its type was unchanged.
+                // Only panes holding a camera are switched, and only a pane whose type changed gets
+                // a new stream.
                 for (var i = 0; i < this.PaneCount(); i++)
                 {
-                    if (null != panes[i].CameraId)
+                    if (null != panes[i].CameraId && panes[i].SetStreamType(streamType))
                     {
-                        panes[i].SetStreamType(streamType);
                         // Listeners are told before the new stream is added to the player.
                         NotifyModelChanged();
                         panes[i].AddStream();
