@@ -30,6 +30,12 @@ namespace FenneDex.Tests
             Assert.Equal(new DateTime(2026, 12, 26, 2, 0, 0), arg.PlaybackStopTime);
         }
 
+        [Fact]
+        public void HostAndUserAloneNeedNoHelp()
+        {
+            Assert.False(new CommandArgModel(new[] { "-sdvr1", "-uadmin" }).ShowHelp);
+        }
+
         [Theory]
         [InlineData("-h -sdvr1 -uadmin")]
         [InlineData("/help -sdvr1 -uadmin")]

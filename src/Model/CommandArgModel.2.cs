@@ -112,7 +112,7 @@ namespace FenneDex.Model
                 ShowHelp = true;
             }
 
-            if (!ViewLive && (PlaybackTime != null || PlaybackStopTime != null))
+            if (!ViewLive && (PlaybackTime != DateTime.MinValue || PlaybackStopTime != DateTime.MinValue))
             {
                 if (CameraId == 0)
                 {
