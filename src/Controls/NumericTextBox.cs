@@ -117,12 +117,12 @@ namespace FenneDex.Controls
         bool processIncrement;
 
         /// <summary>
-        /// Text must hold an integer. The result wraps around the range: with 0..59, 58 + 3 gives
-        /// "01" and 1 - 3 gives "58".
+        /// Empty text counts as MinValue. The result wraps around the range: with 0..59, 58 + 3
+        /// gives "01" and 1 - 3 gives "58".
         /// </summary>
         public void Increment(int increment)
         {
-            int timeValue = Convert.ToInt32(Text);
+            int timeValue = string.IsNullOrEmpty(Text) ? MinValue : Convert.ToInt32(Text);
             int newValue = timeValue + increment;
             processIncrement = true;
 

@@ -81,9 +81,12 @@ namespace FenneDex.Controls
                 // This prevents an exception from trying to reconstructing a time
                 if (string.IsNullOrEmpty(HoursTextBox.Text)) 
                 {
-                    // The 24-hour box is filled from HoursTextBox.MinValue, not from its own
-                    // minimum, so both hour boxes get the same default.
                     HoursTextBox.Text = HoursTextBox.MinValue.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                }
+                // An empty 24-hour box is filled from HoursTextBox.MinValue, not from its own
+                // minimum, so both hour boxes get the same default.
+                if (string.IsNullOrEmpty(LongHoursTextBox.Text))
+                {
                     LongHoursTextBox.Text = HoursTextBox.MinValue.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
                 if (string.IsNullOrEmpty(MinutesTextBox.Text))
@@ -96,8 +99,6 @@ namespace FenneDex.Controls
                     SecondsTextBox.Text = SecondsTextBox.MinValue.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
 
-				// Only HoursTextBox is checked for empty text; in 24-hour mode an empty
-				// LongHoursTextBox still reaches Convert.ToInt32 in CalculateHours.
 				return new DateTime(
 					result.Year,
 					result.Month,
@@ -231,8 +232,8 @@ namespace FenneDex.Controls
 				return;
 			}
 
-			// FocusedElement is null when nothing has focus.
-			if (Keyboard.FocusedElement.Equals(MeridiemTextBox))
+			// FocusedElement is null when nothing has focus, so it is the argument here.
+			if (MeridiemTextBox.Equals(Keyboard.FocusedElement))
 			{
 				// Toggles between the AM and PM designators. Any other text, such as an empty box,
 				// becomes AM.
