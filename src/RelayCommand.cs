@@ -35,15 +35,15 @@ namespace FenneDex
             remove
             {
                 CommandManager.RequerySuggested -= value;
+                canExecuteSubscribers.Remove(value);
             }
         }
         public void Execute(object parameter) => execute(parameter);
 
         public void Dispose()
         {
-            // Each recorded handler goes through the remove accessor above, which detaches it from
-            // CommandManager.
-            canExecuteSubscribers.ForEach(h => CanExecuteChanged -= h);
+            // Each handler still recorded is detached from CommandManager.
+            canExecuteSubscribers.ForEach(h => CommandManager.RequerySuggested -= h);
             canExecuteSubscribers.Clear();
         }
 
