@@ -51,6 +51,11 @@ namespace FenneDex.Logging
             {
                 watcher.EnableRaisingEvents = false;
                 watcher.Changed -= OnConfigChanged;
+                watcher.Dispose();
+            }
+            if (timer != null)
+            {
+                timer.Dispose();
             }
         }
 

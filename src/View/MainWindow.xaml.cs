@@ -298,6 +298,7 @@ namespace FenneDex.View
             ViewModel.VideoDisplay.ModelChanged -= ViewModel_ModelChanged;
             ViewModel.VideoPlaybackDisplay.ModelChanged -= ViewModel_PlaybackModelChanged;
             CompositionTarget.Rendering -= CompositionTarget_Rendering;
+            CompositionTarget.Rendering -= CompositionTargetPlayback_Rendering;
             foreach (RenderPane pane in renderPanes)
             {
                 pane.Dispose();

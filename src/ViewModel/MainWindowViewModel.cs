@@ -253,7 +253,7 @@ namespace FenneDex.ViewModel
             ConnectionStatus = "Initializing connection to " + connectionSettings.Host.Trim();
             // A literal IP address connects directly; anything else is treated as a device name
             // and resolved through the cloud service.
-            if (System.Net.IPAddress.TryParse(connectionSettings.Host, out _))
+            if (System.Net.IPAddress.TryParse(connectionSettings.Host.Trim(), out _))
             {
                 CurrentDvrId = await DvrManager.AddDvr(connectionSettings.Host.Trim(), connectionSettings.UserName.Trim(), connectionSettings.Password, connectionSettings.HttpPort, connectionSettings.HttpsPort);
             }

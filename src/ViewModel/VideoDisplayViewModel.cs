@@ -100,11 +100,12 @@ namespace FenneDex.ViewModel
         #region Internal Functions
 
         /// <summary>
-        /// Disposes the current player and builds a new one, which drops every stream and camera;
-        /// panes start empty.
+        /// Disposes the panes' streams and the current player and builds a new one, which drops
+        /// every stream and camera; panes start empty.
         /// </summary>
         private void CreatePanes()
         {
+            panes.ForEach(pane => pane.VideoStream?.Dispose());
             OscarPlayer.Dispose();
             OscarPlayer = OscarContext.CreatePlayer();
             nextPane = 0;
