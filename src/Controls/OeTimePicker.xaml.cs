@@ -3,17 +3,16 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Markup;
 
 namespace FenneDex.Controls
 {
 	/// <summary>
 	/// Interaction logic for OeTimePicker.xaml
 	/// </summary>
-	public partial class OeTimePicker : UserControl, IComponentConnector
+	public partial class OeTimePicker : UserControl
 	{
 		private const int MaximumHoursIn12HourFormat = 12;
-		public new static DependencyProperty IsMilitaryFormatProperty = DependencyProperty.Register("IsMilitaryFormat", typeof(bool), typeof(OeTimePicker), new FrameworkPropertyMetadata(false));
+		public static DependencyProperty IsMilitaryFormatProperty = DependencyProperty.Register("IsMilitaryFormat", typeof(bool), typeof(OeTimePicker), new FrameworkPropertyMetadata(false));
 		private readonly System.Globalization.DateTimeFormatInfo dateTimeFormatInfo = System.Globalization.DateTimeFormatInfo.CurrentInfo;
 
 
@@ -111,20 +110,19 @@ namespace FenneDex.Controls
 			{
 				// Each box is filled with its EntryCompleted handler detached, so Init cannot move
 				// keyboard focus while the value is being set.
-				var newValue = value;
 
 				// Set the minutes first to avoid triggering and update to value from the
 				// hours events.
 				MinutesTextBox.EntryCompleted -= MinutesTextBox_EntryCompleted;
-				MinutesTextBox.Init(newValue.Minute);
+				MinutesTextBox.Init(value.Minute);
 				MinutesTextBox.EntryCompleted += MinutesTextBox_EntryCompleted;
 				SecondsTextBox.EntryCompleted -= SecondsTextBox_EntryCompleted;
-				SecondsTextBox.Init(newValue.Second);
+				SecondsTextBox.Init(value.Second);
 				SecondsTextBox.EntryCompleted += SecondsTextBox_EntryCompleted;
 				// The designator comes from "tt" in the current culture. CalculateHours compares
 				// it against the AM designator of the culture captured at construction, so the two
 				// must agree.
-				MeridiemTextBox.Text = newValue.ToString("tt");
+				MeridiemTextBox.Text = value.ToString("tt");
 
 				HoursTextBox.EntryCompleted -= HoursTextBox_EntryCompleted;
                 LongHoursTextBox.EntryCompleted -= HoursTextBox_EntryCompleted;
@@ -134,11 +132,11 @@ namespace FenneDex.Controls
                 {
                     // "HH" gives 0 to 23 and "hh" gives 1 to 12; midnight shows as 12 together
                     // with the AM designator.
-                    LongHoursTextBox.Init(Convert.ToInt32(newValue.ToString("HH")));
+                    LongHoursTextBox.Init(Convert.ToInt32(value.ToString("HH")));
                 }
                 else
                 {
-                    HoursTextBox.Init(Convert.ToInt32(newValue.ToString("hh")));
+                    HoursTextBox.Init(Convert.ToInt32(value.ToString("hh")));
                 }
 
 				HoursTextBox.EntryCompleted += HoursTextBox_EntryCompleted;
