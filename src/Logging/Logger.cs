@@ -39,14 +39,14 @@ namespace FenneDex.Logging
             
             IntPtr pThisRef = GCHandle.ToIntPtr(this.gcHandleThis);
             ApiWrapper.oscarSetLogCallback(this.logDelegate, pThisRef);
-            ApiWrapper.oscarSetLogLevel(String.Empty, 5);
+            ApiWrapper.oscarSetLogLevel(String.Empty, (int)LogLevel.Info);
         }
 
         public void Write(DateTime time, string name, LogLevel level, int id, string message)
         {
             // The logger is named "oecore.<name>", which is the form ConfigureLogger maps back to
             // a native name.
-            var oscar = LogManager.GetLogger("oecore." + name);
+            var log = LogManager.GetLogger("oecore." + name);
 
             var sb = new StringBuilder();
             sb.Append('[').Append(name);
@@ -63,23 +63,23 @@ namespace FenneDex.Logging
             switch (level)
             {
                 case LogLevel.Fatal:
-                    oscar.Fatal(outMessage);
+                    log.Fatal(outMessage);
                     break;
                 case LogLevel.Error:
-                    oscar.Error(outMessage);
+                    log.Error(outMessage);
                     break;
                 case LogLevel.Warning:
-                    oscar.Warn(outMessage);
+                    log.Warn(outMessage);
                     break;
                 // Notice has no log4net level and is logged as Info. Any level not listed here
                 // becomes Debug.
                 case LogLevel.Notice:
                 case LogLevel.Info:
-                    oscar.Info(outMessage);
+                    log.Info(outMessage);
                     break;
 
                 default:
-                    oscar.Debug(outMessage);
+                    log.Debug(outMessage);
                     break;
             }
         }
@@ -89,26 +89,26 @@ namespace FenneDex.Logging
         {
             // The context pointer is not read here. Every message goes to the App logger, not to a
             // per-module logger.
-            ILog oscar = LogManager.GetLogger(typeof(App));
+            ILog log = LogManager.GetLogger(typeof(App));
 
             switch ((LogLevel)level)
             {
                 case LogLevel.Fatal:
-                    oscar.Fatal(message);
+                    log.Fatal(message);
                     break;
                 case LogLevel.Error:
-                    oscar.Error(message);
+                    log.Error(message);
                     break;
                 case LogLevel.Warning:
-                    oscar.Warn(message);
+                    log.Warn(message);
                     break;
                 case LogLevel.Notice:
                 case LogLevel.Info:
-                    oscar.Info(message);
+                    log.Info(message);
                     break;
 
                 default:
-                    oscar.Debug(message);
+                    log.Debug(message);
                     break;
             }
         }
@@ -131,7 +131,7 @@ namespace FenneDex.Logging
         static void ConfigureLogger(ILogger logger)
         {
             // names are 'oecore.' where the 'oecore' portion of the name is always lowercase, 'default' being the oscar default.
-            // Note that suffix can have dots, such as oscar.util.socket
+            // Note that suffix can have dots, such as oecore.util.socket
 
             string loggerName = logger.Name;
 
