@@ -15,36 +15,34 @@ namespace FenneDex.Events
 
         public static void NotifyEvent(IReactor reactor, object sender, EventHandler eventHandler, EventArgs eventArgs)
         {
-            EventHandler handler = eventHandler;
             // Null args become EventArgs.Empty, so handlers never receive null.
             EventArgs args = eventArgs ?? EventArgs.Empty;
-            if (handler != null)
+            if (eventHandler != null)
             {
                 // With a reactor, the handler runs later through reactor.Schedule. Without one, it
                 // runs synchronously on the caller's thread.
                 if (reactor != null)
                 {
-                    reactor.Schedule(() => handler.Invoke(sender, args));
+                    reactor.Schedule(() => eventHandler.Invoke(sender, args));
                 }
                 else
                 {
-                    handler.Invoke(sender, args);
+                    eventHandler.Invoke(sender, args);
                 }
             }
         }
 
         public static void NotifyEvent<T>(IReactor reactor, object sender, EventHandler<T> eventHandler, T eventArg)
         {
-            EventHandler<T> handler = eventHandler;
-            if (handler != null)
+            if (eventHandler != null)
             {
                 if (reactor != null)
                 {
-                    reactor.Schedule(() => handler.Invoke(sender, eventArg));
+                    reactor.Schedule(() => eventHandler.Invoke(sender, eventArg));
                 }
                 else
                 {
-                    handler.Invoke(sender, eventArg);
+                    eventHandler.Invoke(sender, eventArg);
                 }
             }
         }
@@ -54,10 +52,9 @@ namespace FenneDex.Events
         /// </summary>
         public static void NotifyEvent<T>(object sender, EventHandler<T> eventHandler, T eventArg)
         {
-            EventHandler<T> handler = eventHandler;
-            if (handler != null)
+            if (eventHandler != null)
             {
-                handler.Invoke(sender, eventArg);
+                eventHandler.Invoke(sender, eventArg);
             }
         }
     }
