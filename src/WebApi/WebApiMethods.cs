@@ -21,10 +21,10 @@ namespace FenneDex.WebApi
             try
             {
                 // The blocking HTTP call runs on a pool thread so the awaiting caller is not held.
-                string addedDeviceJson = await Task.Run(() => Get(cloudUrl, username, password, requestUri));
+                string loginInfoJson = await Task.Run(() => Get(cloudUrl, username, password, requestUri));
                 // The JSON is encoded as UTF-16 here; the JSON reader detects that encoding from
                 // the bytes.
-                using (MemoryStream ms = new MemoryStream(Encoding.Unicode.GetBytes(addedDeviceJson)))
+                using (MemoryStream ms = new MemoryStream(Encoding.Unicode.GetBytes(loginInfoJson)))
                 {
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(loginInfo.GetType());
                     loginInfo = (DeviceLoginInfoContent)ser.ReadObject(ms);
@@ -64,8 +64,7 @@ namespace FenneDex.WebApi
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {
-                var resp = reader.ReadToEnd();
-                return resp;
+                return reader.ReadToEnd();
             }
         }
     }
