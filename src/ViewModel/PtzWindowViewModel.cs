@@ -17,14 +17,14 @@ namespace FenneDex.ViewModel
     class PtzWindowViewModel : ViewModelBase
     {
         PtzWindow ptzWindow;
-        OscarDotNet.OscarDvr oscarDvr;
+        OscarDvr oscarDvr;
         string cameraId;
 
         private double continuousPan = 0.0;
         private double continuousTilt = 0.0;
         private double continuousZoom = 0.0;
 
-        DispatcherTimer continuousPtzTimer = new System.Windows.Threading.DispatcherTimer();
+        DispatcherTimer continuousPtzTimer = new DispatcherTimer();
         private double ptzSpeed;
 
         public PtzWindowViewModel()
@@ -46,7 +46,7 @@ namespace FenneDex.ViewModel
         /// <summary>
         /// Must be called before any move command; oscarDvr is not checked for null.
         /// </summary>
-        public void setPtzCamera (OscarDotNet.OscarDvr oscarDvr, string cameraId)
+        public void setPtzCamera (OscarDvr oscarDvr, string cameraId)
         {
             this.oscarDvr = oscarDvr;
             this.cameraId = cameraId;
@@ -58,7 +58,7 @@ namespace FenneDex.ViewModel
             // builds a new one.
             if (null == ptzWindow)
             {
-                ptzWindow = new FenneDex.View.PtzWindow();
+                ptzWindow = new PtzWindow();
                 ptzWindow.Closed += this.ptzWindow_Closed;
                 ptzWindow.DataContext = this;
             }
