@@ -444,14 +444,6 @@ namespace FenneDex.View
             }
         }
 
-        private void CompositionTarget_PlaybackRendering(object sender, EventArgs e)
-        {
-            if (renderSurfacePlayback != null)
-            {
-                renderSurfacePlayback.Render();
-            }
-        }
-
         private void ControlPlaybackHostElement_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (!initialized)
