@@ -1,6 +1,5 @@
 // Stand-in for the recorder SDK (OscarDotNet.ApiDefs), which can't be had: see README.
 using System;
-using System.Collections.Generic;
 
 namespace OscarDotNet.ApiDefs
 {
@@ -22,27 +21,16 @@ namespace OscarDotNet.ApiDefs
     public delegate void OscarLogCallback(IntPtr context, int level, string message);
 
     /// <summary>
-    /// Keeps the log callback and the levels it is given. The stand-in has no native log, so it
-    /// never calls the callback.
+    /// The stand-in has no native log, so it neither calls the callback nor keeps the levels.
     /// </summary>
     public static class ApiWrapper
     {
-        static OscarLogCallback logCallback;
-        static IntPtr logContext;
-        static readonly Dictionary<string, int> logLevels = new Dictionary<string, int>();
-
         public static void oscarSetLogCallback(OscarLogCallback callback, IntPtr context)
         {
-            logCallback = callback;
-            logContext = context;
         }
 
         public static void oscarSetLogLevel(string name, int level)
         {
-            lock (logLevels)
-            {
-                logLevels[name] = level;
-            }
         }
     }
 }

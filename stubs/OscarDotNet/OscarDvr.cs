@@ -15,10 +15,6 @@ namespace OscarDotNet
     {
         readonly Func<XElement, bool> match;
         List<CameraInfo> cameras;
-        string ptzCameraId;
-        double pan;
-        double tilt;
-        double zoom;
 
         internal OscarDvr(XElement recorder, Func<XElement, bool> match)
         {
@@ -69,15 +65,10 @@ namespace OscarDotNet
 
         public void PanTilt(string cameraId, double pan, double tilt)
         {
-            ptzCameraId = cameraId;
-            this.pan = pan;
-            this.tilt = tilt;
         }
 
         public void Zoom(string cameraId, double speed)
         {
-            ptzCameraId = cameraId;
-            zoom = speed;
         }
 
         protected override void OnDisposeManagedResources()

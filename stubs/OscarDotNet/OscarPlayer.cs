@@ -1,7 +1,6 @@
 // Stand-in for the recorder SDK (OscarDotNet), which can't be had: see README. The player keeps
 // the playback clock but decodes nothing, and the render surface draws nothing.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows;
 using OscarDotNet.ApiDefs;
@@ -10,7 +9,6 @@ namespace OscarDotNet
 {
     public class OscarPlayer : DisposableBase
     {
-        readonly List<VideoStream> streams = new List<VideoStream>();
         /// <summary>
         /// Real time since position was last set; it runs only while playing.
         /// </summary>
@@ -61,17 +59,14 @@ namespace OscarDotNet
 
         public void AddStream(VideoStream stream)
         {
-            streams.Add(stream);
         }
 
         public void RemoveStream(VideoStream stream)
         {
-            streams.Remove(stream);
         }
 
         protected override void OnDisposeManagedResources()
         {
-            streams.Clear();
             clock.Stop();
         }
 
@@ -112,8 +107,6 @@ namespace OscarDotNet
 
     public class RenderPane : DisposableBase
     {
-        VideoStream stream;
-
         public Rect PaneRect { get; private set; }
 
         public void MoveRenderPane(RECT rect)
@@ -123,12 +116,10 @@ namespace OscarDotNet
 
         public void AttachStream(VideoStream videoStream)
         {
-            stream = videoStream;
         }
 
         public void DetachPane()
         {
-            stream = null;
         }
     }
 }
